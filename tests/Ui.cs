@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Security.Tests
+{
+    // Shows a form as its caller does, runs a test's script on its UI thread, and answers each
+    // message box that appears (on any thread) by closing it, keeping its text.
+    internal static class Ui
+    {
+        internal class Result
+        {
+            public readonly List<string> Messages = new List<string>();
+            public bool Closed;
+            public string FolderToPick;
+        }
+
+        public static Result ShowDialog(Form form, Action<Result> script)
+        {
+            Result result = new Result();
+            Exception failure = null;
+            HashSet<Form> answered = new HashSet<Form>();
+            using (new System.Threading.Timer(_ => Answer(result, answered), null, 100, 100))
+            {
+                Thread thread = new Thread(() =>
+                {
+                    form.FormClosed += (s, e) => result.Closed = true;
+                    form.Shown += (s, e) => form.BeginInvoke((Action)(() =>
+                    {
+                        try
+                        {
+                            script(result);
+                        }
+                        catch (Exception ex)
+                        {
+                            failure = ex;
+                        }
+                        if (!result.Closed)
+                            form.Close();
+                    }));
+                    form.ShowDialog();
+                });
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+                Assert.True(thread.Join(TimeSpan.FromMinutes(2)), "the dialog did not close");
+            }
+            if (failure != null)
+                throw new Exception("The script failed: " + failure.Message, failure);
+            return result;
+        }
+
+        private static void Answer(Result result, HashSet<Form> answered)
+        {
+            lock (answered)
+            try
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().ToArray())
+                {
+                    if (box.GetType().Name == "DialogForm" && box.IsHandleCreated && answered.Add(box))
+                    {
+                        // The folder picker returns the folder that the test names.
+                        FolderBrowserDialog picker = (FolderBrowserDialog)box.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+                        box.BeginInvoke((Action)(() =>
+                        {
+                            picker.SelectedPath = result.FolderToPick;
+                            box.DialogResult = DialogResult.OK;
+                        }));
+                    }
+                    if (box.GetType().Name != "MessageBoxForm" || !box.IsHandleCreated || !answered.Add(box))
+                        continue;
+                    result.Messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
+                    box.BeginInvoke((Action)box.Close);
+                }
+            }
+            catch (InvalidOperationException)
+            {
+                // The list of open forms changed while it was read; the next tick reads it again.
+            }
+        }
+
+        // Pumps the UI thread until the condition holds.
+        public static void Until(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "timed out");
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+        }
+
+        public static T Find<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        public static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+    }
+}
