@@ -4,6 +4,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Microsoft.Exchange.WebServices.Data;
 using Microsoft.Identity.Client;
@@ -64,7 +65,7 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void LoginAgainKeepsTheServiceOutsideTheLastTenMinutesOrWhenTheTokenNoLongerParses()
+        public async Task LoginAgainKeepsTheServiceOutsideTheLastTenMinutesOrWhenTheTokenNoLongerParses()
         {
             Office365LoginInterface login = new Office365LoginInterface();
             AccessParameters fresh = Session(Jwt(DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow.AddMinutes(30)), TimeSpan.FromMinutes(30));
@@ -72,8 +73,8 @@ namespace Security.Tests
             ExchangeService freshService = fresh.exservices;
             ExchangeService unreadableService = unreadable.exservices;
 
-            Assert.Same(freshService, login.LoginAgain(fresh).Result);
-            Assert.Same(unreadableService, login.LoginAgain(unreadable).Result);
+            Assert.Same(freshService, await login.LoginAgain(fresh));
+            Assert.Same(unreadableService, await login.LoginAgain(unreadable));
         }
 
         [Fact]
