@@ -62,20 +62,23 @@ namespace Security.Tests
             {
                 foreach (Form box in Application.OpenForms.Cast<Form>().ToArray())
                 {
-                    if (box.GetType().Name == "DialogForm" && box.IsHandleCreated && answered.Add(box))
+                    if (!box.IsHandleCreated || !answered.Add(box))
+                        continue;
+                    if (box.GetType().Name == "DialogForm")
                     {
                         // The folder picker returns the folder that the test names.
-                        FolderBrowserDialog picker = (FolderBrowserDialog)box.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+                        FolderBrowserDialog picker = Field<FolderBrowserDialog>(box, "owner");
                         box.BeginInvoke((Action)(() =>
                         {
                             picker.SelectedPath = result.FolderToPick;
                             box.DialogResult = DialogResult.OK;
                         }));
                     }
-                    if (box.GetType().Name != "MessageBoxForm" || !box.IsHandleCreated || !answered.Add(box))
-                        continue;
-                    result.Messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
-                    box.BeginInvoke((Action)box.Close);
+                    else if (box.GetType().Name == "MessageBoxForm")
+                    {
+                        result.Messages.Add(Field<string>(box, "msgbox_text"));
+                        box.BeginInvoke((Action)box.Close);
+                    }
                 }
             }
             catch (InvalidOperationException)
