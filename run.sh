@@ -38,9 +38,8 @@ start_server() {
   pids+=($!)
   until (exec 3<>/dev/tcp/127.0.0.1/"$1") 2>/dev/null; do sleep 0.2; done
 }
-export EWS_PORT=$(free_port) EWS_UNTRUSTED_PORT=$(free_port)
+export EWS_PORT=$(free_port)
 start_server "$EWS_PORT" server
-start_server "$EWS_UNTRUSTED_PORT" untrusted
 # The fixed Office 365 address reaches the stand-in through the standard proxy setting.
 export http_proxy=http://127.0.0.1:$EWS_PORT no_proxy=localhost,127.0.0.1
 echo "EWS stand-in: Exchange server localhost:$EWS_PORT; users in stubs/EwsServer/directory.txt"
@@ -48,6 +47,9 @@ echo "EWS stand-in: Exchange server localhost:$EWS_PORT; users in stubs/EwsServe
 xvfb=()
 [ -n "${DISPLAY:-}" ] || xvfb=(xvfb-run -a)
 if [ "${1:-}" = test ]; then
+  # Only the tests need a server whose certificate this run does not trust.
+  export EWS_UNTRUSTED_PORT=$(free_port)
+  start_server "$EWS_UNTRUSTED_PORT" untrusted
   "${xvfb[@]}" dotnet test "$root/Security.sln" --no-build -nologo "${@:2}"
 else
   "${xvfb[@]}" mono "$root/example/bin/Debug/net48/example.exe" "$@"
