@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Builds the solution and runs, with this run's own folders, certificates and EWS stand-in server:
+# Builds the solution and runs, with this run's certificates and EWS stand-in server:
 #   ./run.sh                                                   the example: the login dialog
 #   ./run.sh about <title> <version> <support> <buy url> <serial>   the example: the About box
 #   ./run.sh test                                              all tests
@@ -10,12 +10,14 @@ dotnet build "$root/Security.sln" -nologo -v q
 run=$(mktemp -d)
 pids=()
 trap 'kill "${pids[@]}" 2>/dev/null || true; rm -rf "$run"' EXIT
-# %LOCALAPPDATA% and the application data folder (XDG_CONFIG_HOME under Mono) of this run.
-export LOCALAPPDATA=$run/local XDG_CONFIG_HOME=$run/config XDG_OPEN_LOG=$run/xdg-open.log
-export PATH=$root/stubs:$PATH
+# %LOCALAPPDATA% and the application data folder (XDG_CONFIG_HOME under Mono): the tests' own for
+# each run; the example's in .run/, kept between starts.
+state=$root/.run
+[ "${1:-}" = test ] && state=$run
+export LOCALAPPDATA=$state/local XDG_CONFIG_HOME=$state/config
 mkdir -p "$LOCALAPPDATA" "$XDG_CONFIG_HOME"
 
-# A test certificate authority, trusted for this run only, and a server certificate it signs;
+# A test certificate authority, trusted in place of the last one, and a server certificate it signs;
 # a second, self-signed server certificate that this run does not trust.
 cd "$run"
 openssl req -x509 -newkey rsa:2048 -nodes -keyout ca.key -out ca.crt -days 2 -subj "/CN=EWS stand-in test CA" \
@@ -29,6 +31,7 @@ for name in server untrusted; do
   openssl pkcs12 -export -in $name.crt -inkey $name.key -out $name.pfx -passout pass:ews \
     -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1
 done
+rm -rf "$XDG_CONFIG_HOME/.mono/certs" "$XDG_CONFIG_HOME/.mono/new-certs"
 cert-sync --quiet --user ca.crt
 cd - >/dev/null
 
@@ -38,7 +41,9 @@ start_server() {
   pids+=($!)
   until (exec 3<>/dev/tcp/127.0.0.1/"$1") 2>/dev/null; do sleep 0.2; done
 }
-export EWS_PORT=$(free_port)
+# The example's server keeps one port, so that a restored server address still reaches it.
+if [ "${1:-}" = test ]; then EWS_PORT=$(free_port); else EWS_PORT=${EWS_PORT:-8443}; fi
+export EWS_PORT
 start_server "$EWS_PORT" server
 # The fixed Office 365 address reaches the stand-in through the standard proxy setting.
 export http_proxy=http://127.0.0.1:$EWS_PORT no_proxy=localhost,127.0.0.1

@@ -53,7 +53,7 @@ namespace Microsoft.Exchange.WebServices.Data
             XElement response = this.Send(new XElement(Messages + "ResolveNames",
                 new XAttribute("ReturnFullContactData", returnContactDetails ? "true" : "false"),
                 new XAttribute("SearchScope", "ActiveDirectory"),
-                new XAttribute("ContactDataShape", contactDataPropertySet.BasePropertySet == BasePropertySet.IdOnly ? "IdOnly" : "AllProperties"),
+                new XAttribute("ContactDataShape", "AllProperties"),
                 new XElement(Messages + "UnresolvedEntry", nameToResolve)));
             return response.Descendants(Types + "Resolution").Select(resolution => new NameResolution
             {
@@ -81,8 +81,6 @@ namespace Microsoft.Exchange.WebServices.Data
             web.Timeout = this.Timeout;
             if (this.Credentials != null)
                 web.Headers[HttpRequestHeader.Authorization] = this.Credentials.AuthorizationHeader;
-            else if (this.UseDefaultCredentials)
-                web.UseDefaultCredentials = true;
             foreach (KeyValuePair<string, string> header in this.HttpHeaders)
                 web.Headers[header.Key] = header.Value;
             web.ContentLength = body.Length;

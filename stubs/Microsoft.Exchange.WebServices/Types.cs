@@ -22,7 +22,6 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public enum BasePropertySet
     {
-        IdOnly,
         FirstClassProperties
     }
 
@@ -76,7 +75,7 @@ namespace Microsoft.Exchange.WebServices.Data
             this.Address = address;
         }
 
-        public string Address { get; set; }
+        public string Address { get; }
     }
 
     public class Contact
@@ -104,10 +103,7 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public PropertySet(BasePropertySet basePropertySet)
         {
-            this.BasePropertySet = basePropertySet;
         }
-
-        internal BasePropertySet BasePropertySet { get; }
     }
 
     public class ExtendedPropertyDefinition
