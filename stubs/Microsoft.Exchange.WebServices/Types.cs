@@ -110,11 +110,6 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public ExtendedPropertyDefinition(int tag, MapiPropertyType mapiType)
         {
-            this.Tag = tag;
-            this.MapiType = mapiType;
         }
-
-        internal int Tag { get; }
-        internal MapiPropertyType MapiType { get; }
     }
 }
