@@ -11,13 +11,14 @@ using Xunit;
 namespace Security.Tests
 {
     // Shows a form as its caller does, runs a test's script on its UI thread, and answers each
-    // message box that appears (on any thread) by closing it, keeping its text.
+    // message box that appears (on any thread) by closing it, keeping its text. Then it closes the
+    // form, again until it is closed: Mono ignores the close while a message box holds the form.
     internal static class Ui
     {
         internal class Result
         {
             public readonly List<string> Messages = new List<string>();
-            public bool Closed;
+            public bool Closed; // by the script
             public string FolderToPick;
         }
 
@@ -26,11 +27,12 @@ namespace Security.Tests
             Result result = new Result();
             Exception failure = null;
             HashSet<Form> answered = new HashSet<Form>();
-            using (new System.Threading.Timer(_ => Answer(result, answered), null, 100, 100))
+            bool scripted = false, closed = false;
+            using (new System.Threading.Timer(_ => Answer(result, answered, scripted && !closed ? form : null), null, 100, 100))
             {
                 Thread thread = new Thread(() =>
                 {
-                    form.FormClosed += (s, e) => result.Closed = true;
+                    form.FormClosed += (s, e) => { closed = true; result.Closed = !scripted; };
                     form.Shown += (s, e) => form.BeginInvoke((Action)(() =>
                     {
                         try
@@ -41,8 +43,7 @@ namespace Security.Tests
                         {
                             failure = ex;
                         }
-                        if (!result.Closed)
-                            form.Close();
+                        scripted = true;
                     }));
                     form.ShowDialog();
                 });
@@ -55,7 +56,7 @@ namespace Security.Tests
             return result;
         }
 
-        private static void Answer(Result result, HashSet<Form> answered)
+        private static void Answer(Result result, HashSet<Form> answered, Form closing)
         {
             lock (answered)
             try
@@ -80,6 +81,8 @@ namespace Security.Tests
                         box.BeginInvoke((Action)box.Close);
                     }
                 }
+                if (closing != null)
+                    closing.BeginInvoke((Action)closing.Close);
             }
             catch (InvalidOperationException)
             {
