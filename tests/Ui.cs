@@ -86,7 +86,8 @@ namespace Security.Tests
             }
             catch (InvalidOperationException)
             {
-                // The list of open forms changed while it was read; the next tick reads it again.
+                // The list of open forms changed while it was read, or the form closed meanwhile;
+                // the next tick reads it again.
             }
         }
 
