@@ -37,7 +37,7 @@ cd - >/dev/null
 
 free_port() { python3 -c 'import socket; s = socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])'; }
 start_server() {
-  mono "$root/stubs/EwsServer/bin/Debug/net48/EwsServer.exe" "$1" "$run/$2.pfx" ews "$root/stubs/EwsServer/directory.txt" &
+  mono "$root/stubs/EwsServer/bin/Debug/net48/EwsServer.exe" "$1" "$run/$2.pfx" ews "${3:-$root/stubs/EwsServer/directory.txt}" &
   pids+=($!)
   until (exec 3<>/dev/tcp/127.0.0.1/"$1") 2>/dev/null; do sleep 0.2; done
 }
@@ -52,9 +52,12 @@ echo "EWS stand-in: Exchange server localhost:$EWS_PORT; users in stubs/EwsServe
 xvfb=()
 [ -n "${DISPLAY:-}" ] || xvfb=(xvfb-run -a)
 if [ "${1:-}" = test ]; then
-  # Only the tests need a server whose certificate this run does not trust.
+  # Only the tests need a server whose certificate this run does not trust, and one whose directory
+  # holds one mailbox.
   export EWS_UNTRUSTED_PORT=$(free_port)
   start_server "$EWS_UNTRUSTED_PORT" untrusted
+  export EWS_ONE_MAILBOX_PORT=$(free_port)
+  start_server "$EWS_ONE_MAILBOX_PORT" server "$root/tests/one-mailbox.txt"
   "${xvfb[@]}" dotnet test "$root/Security.sln" --no-build -nologo "${@:2}"
 else
   "${xvfb[@]}" mono "$root/example/bin/Debug/net48/example.exe" "$@"

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Windows.Forms;
 using miritia;
@@ -51,6 +52,7 @@ namespace Security.Tests
             File.WriteAllText(Path.Combine(Settings, "_default_setting.ini"), "LOGINTYPE: -EXCHANGE\r\nSTORELOG:-" + saved + "\r\n");
             File.WriteAllText(Path.Combine(Settings, "_exchange_setting.ini"), "VERSION:-Exchange2010_SP2\r\nEMAIL:-CONTOSO\\bob\r\nPASSWORD:-" + protectedPassword + "\r\nDOMAIN:-mail.contoso.example\r\n");
             EWS_Office365Login dialog = new EWS_Office365Login();
+            Assert.False(ServicePointManager.SecurityProtocol.HasFlag(SecurityProtocolType.Ssl3));
 
             Ui.ShowDialog(dialog, _ =>
             {
@@ -102,14 +104,17 @@ namespace Security.Tests
             });
         }
 
-        [Fact]
-        public void ExchangeUserLoginWithADomainNameListsTheUserAlone()
+        [Theory]
+        [InlineData("EWS_PORT", "CONTOSO\\bob", "Bob-2024", false, "bob")]
+        // "I am Admin" where the directory holds the user's own mailbox alone.
+        [InlineData("EWS_ONE_MAILBOX_PORT", "dave@contoso.example", "Dave-2024", true, "dave@contoso.example")]
+        public void ExchangeUserLoginListsTheUsersOwnMailboxOnce(string port, string user, string password, bool admin, string mailbox)
         {
             EWS_Office365Login dialog = new EWS_Office365Login();
 
             Ui.Result shown = Ui.ShowDialog(dialog, _ =>
             {
-                Exchange(dialog, Server, "CONTOSO\\bob", "Bob-2024", false);
+                Exchange(dialog, "localhost:" + Environment.GetEnvironmentVariable(port), user, password, admin);
                 // Enter in the password box logs in as "Login Now" does.
                 typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)
                     .Invoke(Ui.Find<TextBox>(dialog, "txtoffice365password"), new object[] { new KeyEventArgs(Keys.Return) });
@@ -118,7 +123,7 @@ namespace Security.Tests
             Assert.True(shown.Closed);
             Assert.True(dialog.connecting_thread);
             Assert.Equal("User", dialog.usertype);
-            Assert.Equal(new List<string> { "bob" }, dialog.MailBoxList);
+            Assert.Equal(new List<string> { mailbox }, dialog.MailBoxList);
         }
 
         [Fact]

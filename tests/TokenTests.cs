@@ -69,12 +69,38 @@ namespace Security.Tests
         {
             Office365LoginInterface login = new Office365LoginInterface();
             AccessParameters fresh = Session(Jwt(DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow.AddMinutes(30)), TimeSpan.FromMinutes(30));
-            AccessParameters unreadable = Session("not a token", TimeSpan.FromMinutes(5));
+            AccessParameters unreadable = Session("not a token", TimeSpan.FromMinutes(30));
             ExchangeService freshService = fresh.exservices;
             ExchangeService unreadableService = unreadable.exservices;
 
             Assert.Same(freshService, await login.LoginAgain(fresh));
             Assert.Same(unreadableService, await login.LoginAgain(unreadable));
+            Assert.NotEmpty(unreadable._errorMessage);
+        }
+
+        [Fact]
+        public async Task LoginAgainRefreshesAnExpiredTokenAndWhenSignInFailsSaysSoAndKeepsTheToken()
+        {
+            Office365LoginInterface login = new Office365LoginInterface();
+            AccessParameters expired = Session(Jwt(DateTime.UtcNow.AddHours(-2), DateTime.UtcNow.AddMinutes(-30)), TimeSpan.FromMinutes(-30));
+            AccessParameters forced = Session(Jwt(DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow.AddMinutes(30)), TimeSpan.FromMinutes(30));
+            AuthenticationResult expiredToken = expired.authResult;
+            AuthenticationResult forcedToken = forced.authResult;
+            Task<ExchangeService> first = null, second = null;
+
+            Ui.Result shown = Ui.ShowDialog(new Form(), _ =>
+            {
+                first = login.LoginAgain(expired);
+                second = login.LoginAgain(forced, true);
+                Ui.Until(() => first.IsCompleted && second.IsCompleted);
+            });
+
+            Assert.Equal(2, shown.Messages.Count);
+            Assert.All(shown.Messages, message => Assert.StartsWith("Error acquiring access token", message));
+            Assert.Same(expiredToken, expired.authResult);
+            Assert.Same(forcedToken, forced.authResult);
+            Assert.IsType<OAuthCredentials>((await first).Credentials);
+            Assert.IsType<OAuthCredentials>((await second).Credentials);
         }
 
         [Fact]

@@ -143,7 +143,7 @@ namespace miritia
       this.InitializeComponent();
       try
       {
-        ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
         this.Run();
       }
       catch {}
@@ -300,6 +300,7 @@ namespace miritia
     {
       this.connecting_thread = false;
       this.errormessage = "";
+      this.buttonConnect.Enabled = false;
       new Thread(new ThreadStart(this.ConnectOffice365)).Start();
       while (!this.connecting_thread)
       {
@@ -308,6 +309,7 @@ namespace miritia
         if (!string.IsNullOrEmpty(this.errormessage))
           break;
       }
+      this.buttonConnect.Enabled = true;
     }
 
     private void ConnectOffice365()
@@ -508,6 +510,7 @@ namespace miritia
             if (this.MailBoxList.Count <= 1)
             {
               this.usertype = "User";
+              this.MailBoxList.Clear();
               this.MailBoxList.Add(this.office365username.Text);
             }
             this.txtoffice365password.Enabled = false;
@@ -565,6 +568,7 @@ namespace miritia
             if (this.MailBoxList.Count <= 1)
             {
               this.usertype = "User";
+              this.MailBoxList.Clear();
               if (this.username.Contains<char>('\\'))
               {
                 string[] strArray = this.username.Split('\\');
@@ -614,7 +618,7 @@ namespace miritia
 
     private void txtoffice365password_KeyDown(object sender, KeyEventArgs e)
     {
-      if (e.KeyCode != Keys.Return)
+      if (e.KeyCode != Keys.Return || !this.buttonConnect.Enabled)
         return;
       this.buttonConnect_Click((object) null, (EventArgs) null);
     }

@@ -152,12 +152,12 @@ namespace miritia
                 catch (MsalException ex)
                 {
                     accessParameters._errorMessage = ex.Message;
-                    // When throttled, the calling thread is blocked for about 16.7 minutes (999999
-                    // ms) and null is returned.
+                    // When throttled, it waits about 16.7 minutes (999999 ms) without blocking the
+                    // calling thread, and null is returned.
                     if (accessParameters._errorMessage.Contains("throttled"))
                     {
                         accessParameters._errorMessage = "";
-                        System.Threading.Thread.Sleep(999999);
+                        await Task.Delay(999999);
                     }
                     else
                         authResult = await GetAccessToken(accessParameters);
@@ -205,23 +205,25 @@ namespace miritia
                         catch (Exception ex)
                         {
                             // If the difference cannot be computed, 60 minutes is assumed, which
-                            // keeps the current connection.
+                            // keeps the current connection while the token is valid.
                             lefttime = 60;
                         }
-                        // The rebuild runs only inside the last 10 minutes and only while the
-                        // current token still parses as a JWT inside its validity window; an
-                        // expired token leaves the connection as it is.
-                        if (lefttime < 10 && _isEmptyOrInvalid(_access_paramiter.authResult.AccessToken) == false)
+                        // The rebuild runs inside the last 10 minutes, after the expiry too, or
+                        // when the current token is outside its validity window; a token that
+                        // does not parse as a JWT throws there: the connection is kept and the
+                        // error goes to _errorMessage.
+                        if (lefttime < 10 || _isEmptyOrInvalid(_access_paramiter.authResult.AccessToken))
                         {
                             if (_access_paramiter._office365_interface != null)
                             {
-                                _access_paramiter.authResult = await _access_paramiter._office365_interface.RefreshAccessToken(_access_paramiter.authResult, _access_paramiter);
+                                _access_paramiter.authResult = await _access_paramiter._office365_interface.RefreshAccessToken(_access_paramiter.authResult, _access_paramiter) ?? _access_paramiter.authResult;
                             }
                             else
-                                _access_paramiter.authResult = await RefreshAccessToken(_access_paramiter.authResult, _access_paramiter);
+                                _access_paramiter.authResult = await RefreshAccessToken(_access_paramiter.authResult, _access_paramiter) ?? _access_paramiter.authResult;
 
-                            // A new service object is built so that only the fresh token's
-                            // credentials and headers are on it.
+                            // When no token comes back, the current one is kept. A new service
+                            // object is built so that only that token's credentials and headers
+                            // are on it.
                             _access_paramiter.exservices = new ExchangeService();
                             _access_paramiter.exservices.Url = new Uri("https://outlook.office365.com/EWS/Exchange.asmx");
                             _access_paramiter.exservices.Credentials = new OAuthCredentials(_access_paramiter.authResult.AccessToken);
@@ -232,22 +234,23 @@ namespace miritia
                                 _access_paramiter.exservices.HttpHeaders.Add("X-AnchorMailbox", _access_paramiter.currentmailbox);
                                 Mailbox _curruntmailbox = new Mailbox(_access_paramiter.currentmailbox);
                             }
-                            // RefreshAccessToken clears the message before it sleeps, so this
+                            // RefreshAccessToken clears the message before it waits, so this
                             // check only fires when a throttling message was left by other code.
                             if (_access_paramiter._errorMessage != null)
                             {
                                 if (_access_paramiter._errorMessage.Contains("throttled"))
                                 {
                                     _access_paramiter._errorMessage = "";
-                                    System.Threading.Thread.Sleep(999999);
+                                    await Task.Delay(999999);
                                 }
                             }
                         }
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                _access_paramiter._errorMessage = ex.Message;
             }
             return _access_paramiter?.exservices;
         }
@@ -268,10 +271,10 @@ namespace miritia
                         {
                             if (_access_paramiter._office365_interface != null)
                             {
-                                _access_paramiter.authResult = await _access_paramiter._office365_interface.RefreshAccessToken(_access_paramiter.authResult, _access_paramiter);
+                                _access_paramiter.authResult = await _access_paramiter._office365_interface.RefreshAccessToken(_access_paramiter.authResult, _access_paramiter) ?? _access_paramiter.authResult;
                             }
                             else
-                                _access_paramiter.authResult = await RefreshAccessToken(_access_paramiter.authResult, _access_paramiter);
+                                _access_paramiter.authResult = await RefreshAccessToken(_access_paramiter.authResult, _access_paramiter) ?? _access_paramiter.authResult;
 
                             _access_paramiter.exservices = new ExchangeService();
                             _access_paramiter.exservices.Url = new Uri("https://outlook.office365.com/EWS/Exchange.asmx");
@@ -286,15 +289,16 @@ namespace miritia
                                 if (_access_paramiter._errorMessage.Contains("throttled"))
                                 {
                                     _access_paramiter._errorMessage = "";
-                                    System.Threading.Thread.Sleep(999999);
+                                    await Task.Delay(999999);
                                 }
                             }
                         }
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                _access_paramiter._errorMessage = ex.Message;
             }
             return _access_paramiter?.exservices;
         }
