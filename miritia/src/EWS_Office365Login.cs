@@ -109,7 +109,7 @@ namespace miritia
     };
     private string _office365_settingPath = "_office_setting.ini";
     private string _azure_settingPath = "_azure_setting.ini";
-    private string _exchnage_settingPath = "_exchange_setting.ini";
+    private string _exchange_settingPath = "_exchange_setting.ini";
     private string _default_settingPath = "_default_setting.ini";
     private string azure_email = "";
     private string o365_email = "";
@@ -162,7 +162,7 @@ namespace miritia
 
     private static string ProtectSetting(string value)
     {
-      byte[] data = ProtectedData.Protect(Encoding.UTF8.GetBytes(value ?? ""), (byte[]) null, DataProtectionScope.CurrentUser);
+      byte[] data = ProtectedData.Protect(Encoding.UTF8.GetBytes(value ?? ""), null, DataProtectionScope.CurrentUser);
       return Convert.ToBase64String(data);
     }
 
@@ -170,7 +170,7 @@ namespace miritia
     {
       try
       {
-        byte[] data = ProtectedData.Unprotect(Convert.FromBase64String(value), (byte[]) null, DataProtectionScope.CurrentUser);
+        byte[] data = ProtectedData.Unprotect(Convert.FromBase64String(value), null, DataProtectionScope.CurrentUser);
         return Encoding.UTF8.GetString(data);
       }
       catch
@@ -181,13 +181,13 @@ namespace miritia
 
     private static string PathCombine(string sourcePath, string AppendPath)
     {
-      string path1 = sourcePath;
-      foreach (string path2 in AppendPath.Split('\\'))
+      string path = sourcePath;
+      foreach (string part in AppendPath.Split('\\'))
       {
-        if (!string.IsNullOrEmpty(path2))
-          path1 = Path.Combine(path1, path2);
+        if (!string.IsNullOrEmpty(part))
+          path = Path.Combine(path, part);
       }
-      return path1;
+      return path;
     }
 
     private void buttonChangeLocation_Click(object sender, EventArgs e)
@@ -197,8 +197,8 @@ namespace miritia
       FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
       if (folderBrowserDialog.ShowDialog() != DialogResult.OK)
         return;
-      string selectedPath = folderBrowserDialog.SelectedPath.ToString();
-      if (!(selectedPath != ""))
+      string selectedPath = folderBrowserDialog.SelectedPath;
+      if (selectedPath == "")
         return;
       this.LocalSourceStore = selectedPath = EWS_Office365Login.PathCombine(selectedPath, this.productCode);
       if (!Directory.Exists(selectedPath))
@@ -234,24 +234,23 @@ namespace miritia
       this.EX_VERSION = this.comboBoxExchangeVersion.Text;
       if (!string.IsNullOrEmpty(this.box_title))
         this.Text = this.box_title;
-      this.comboBoxExchangeVersion.Items.Add((object) "Exchange2013");
-      this.comboBoxExchangeVersion.Items.Add((object) "Exchange2010");
-      this.comboBoxExchangeVersion.Items.Add((object) "Exchange2010_SP2");
-      this.comboBoxExchangeVersion.Items.Add((object) "Exchange2007_SP1");
-      this.comboBoxExchangeVersion.Items.Add((object) "Exchange2013_SP1");
+      this.comboBoxExchangeVersion.Items.Add("Exchange2013");
+      this.comboBoxExchangeVersion.Items.Add("Exchange2010");
+      this.comboBoxExchangeVersion.Items.Add("Exchange2010_SP2");
+      this.comboBoxExchangeVersion.Items.Add("Exchange2007_SP1");
+      this.comboBoxExchangeVersion.Items.Add("Exchange2013_SP1");
       this.comboBoxExchangeVersion.SelectedIndex = this.comboBoxExchangeVersion.FindString("Exchange2013_SP1");
       this.EX_VERSION = "Exchange2013_SP1";
       this.MailBoxList = new List<string>();
       try
       {
-        string str1 = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-        string str2 = EWS_Office365Login.PathCombine(str1, "CYSANO");
-        if (!Directory.Exists(str2))
-          Directory.CreateDirectory(str2);
-        this._office365_settingPath = EWS_Office365Login.PathCombine(str2, this._office365_settingPath);
-        this._exchnage_settingPath = EWS_Office365Login.PathCombine(str2, this._exchnage_settingPath);
-        this._azure_settingPath = EWS_Office365Login.PathCombine(str2, this._azure_settingPath);
-        this._default_settingPath = EWS_Office365Login.PathCombine(str2, this._default_settingPath);
+        string settingFolder = EWS_Office365Login.PathCombine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "CYSANO");
+        if (!Directory.Exists(settingFolder))
+          Directory.CreateDirectory(settingFolder);
+        this._office365_settingPath = EWS_Office365Login.PathCombine(settingFolder, this._office365_settingPath);
+        this._exchange_settingPath = EWS_Office365Login.PathCombine(settingFolder, this._exchange_settingPath);
+        this._azure_settingPath = EWS_Office365Login.PathCombine(settingFolder, this._azure_settingPath);
+        this._default_settingPath = EWS_Office365Login.PathCombine(settingFolder, this._default_settingPath);
         if (File.Exists(this._default_settingPath))
         {
           foreach (string readAllLine in File.ReadAllLines(this._default_settingPath))
@@ -269,11 +268,11 @@ namespace miritia
                 this.textBoxLog.Text = this.LocalSourceStore;
               }
               if (this.loginType == "O365")
-                this.radioButtonBasic_Click((object) null, (EventArgs) null);
+                this.radioButtonBasic_Click(null, null);
               else if (this.loginType == "EXCHANGE")
-                this.radioButtonExchange_Click((object) null, (EventArgs) null);
+                this.radioButtonExchange_Click(null, null);
               else
-                this.radioButtonMFA_Click((object) null, (EventArgs) null);
+                this.radioButtonMFA_Click(null, null);
             }
           }
         }
@@ -320,9 +319,8 @@ namespace miritia
         if (this.isOffice365)
         {
           this.exservices = new ExchangeService();
-          this.exservices.Credentials = (ExchangeCredentials) new WebCredentials(this.username, this.password);
+          this.exservices.Credentials = new WebCredentials(this.username, this.password);
           this.exservices.Url = new Uri("https://outlook.office365.com/EWS/Exchange.asmx");
-          Mailbox mailbox = new Mailbox(this.username);
           try
           {
             this.exservices.FindFolders(WellKnownFolderName.MsgFolderRoot, new FolderView(int.MaxValue));
@@ -330,12 +328,10 @@ namespace miritia
             this.exservices.Timeout = 900000;
             try
             {
-              string contents1 = "";
-              string str = contents1 + "LOGINTYPE: -O365" + Environment.NewLine + "STORELOG:-" + this.LocalSourceStore + Environment.NewLine;
-              File.WriteAllText(this._default_settingPath, str);
-              string contents2 = "";
-              string contents3 = contents2 + "EMAIL:-" + this.username + Environment.NewLine + "PASSWORD:-" + EWS_Office365Login.ProtectSetting(this.password) + Environment.NewLine;
-              File.WriteAllText(this._office365_settingPath, contents3);
+              string defaultSetting = "LOGINTYPE: -O365" + Environment.NewLine + "STORELOG:-" + this.LocalSourceStore + Environment.NewLine;
+              File.WriteAllText(this._default_settingPath, defaultSetting);
+              string office365Setting = "EMAIL:-" + this.username + Environment.NewLine + "PASSWORD:-" + EWS_Office365Login.ProtectSetting(this.password) + Environment.NewLine;
+              File.WriteAllText(this._office365_settingPath, office365Setting);
             }
             catch {}
           }
@@ -343,7 +339,7 @@ namespace miritia
           {
             this.errormessage = ex.Message;
             this.connecting_thread = false;
-            int num = (int) MessageBox.Show(ex.Message);
+            MessageBox.Show(ex.Message);
           }
         }
         else
@@ -361,9 +357,8 @@ namespace miritia
           else
             this.exservices = new ExchangeService();
           this.exservices.UseDefaultCredentials = false;
-          this.exservices.Credentials = (ExchangeCredentials) new WebCredentials(this.username, this.password);
+          this.exservices.Credentials = new WebCredentials(this.username, this.password);
           this.exservices.Url = new Uri("https://" + this.domain_name + "/EWS/Exchange.asmx");
-          Mailbox mailbox = new Mailbox(this.username);
           try
           {
             this.exservices.FindFolders(WellKnownFolderName.MsgFolderRoot, new FolderView(int.MaxValue));
@@ -371,12 +366,10 @@ namespace miritia
             this.exservices.Timeout = 900000;
             try
             {
-              string contents4 = "";
-              string str = contents4 + "LOGINTYPE: -EXCHANGE" + Environment.NewLine + "STORELOG:-" + this.LocalSourceStore + Environment.NewLine;
-              File.WriteAllText(this._default_settingPath, str);
-              string contents5 = "";
-              string contents6 = contents5 + "VERSION:-" + this.EX_VERSION + Environment.NewLine + "EMAIL:-" + this.username + Environment.NewLine + "PASSWORD:-" + EWS_Office365Login.ProtectSetting(this.password) + Environment.NewLine + "DOMAIN:-" + this.domain_name + Environment.NewLine;
-              File.WriteAllText(this._exchnage_settingPath, contents6);
+              string defaultSetting = "LOGINTYPE: -EXCHANGE" + Environment.NewLine + "STORELOG:-" + this.LocalSourceStore + Environment.NewLine;
+              File.WriteAllText(this._default_settingPath, defaultSetting);
+              string exchangeSetting = "VERSION:-" + this.EX_VERSION + Environment.NewLine + "EMAIL:-" + this.username + Environment.NewLine + "PASSWORD:-" + EWS_Office365Login.ProtectSetting(this.password) + Environment.NewLine + "DOMAIN:-" + this.domain_name + Environment.NewLine;
+              File.WriteAllText(this._exchange_settingPath, exchangeSetting);
             }
             catch {}
           }
@@ -384,7 +377,7 @@ namespace miritia
           {
             this.errormessage = ex.Message;
             this.connecting_thread = false;
-            int num = (int) MessageBox.Show(ex.Message);
+            MessageBox.Show(ex.Message);
           }
         }
       }
@@ -392,7 +385,7 @@ namespace miritia
       {
         this.errormessage = ex.Message;
         this.connecting_thread = false;
-        int num = (int) MessageBox.Show(ex.Message);
+        MessageBox.Show(ex.Message);
       }
     }
 
@@ -414,7 +407,7 @@ namespace miritia
       return this.MailBoxList;
     }
 
-    private List<string> RetriveExchangeMailBoxList(bool office365)
+    private List<string> RetrieveExchangeMailBoxList(bool office365)
     {
       this.errormessage = "";
       try
@@ -435,16 +428,16 @@ namespace miritia
 
     private void CheckMailbox(string mailbox)
     {
-      bool flag = false;
-      foreach (string mailBox in this.MailBoxList)
+      bool listed = false;
+      foreach (string listedMailbox in this.MailBoxList)
       {
-        if (mailBox == mailbox)
+        if (listedMailbox == mailbox)
         {
-          flag = true;
+          listed = true;
           break;
         }
       }
-      if (flag)
+      if (listed)
         return;
       this.MailBoxList.Add(mailbox);
     }
@@ -466,11 +459,11 @@ namespace miritia
           this.MailBoxList = new List<string>();
           this.prstatus.Text = "Please wait... Login Process started";
           this.progressBar1.Style = ProgressBarStyle.Marquee;
-          this.LoginByAzureAuthication();
+          this.LoginByAzureAuthentication();
         }
         catch (Exception ex)
         {
-          int num = (int) MessageBox.Show(ex.Message);
+          MessageBox.Show(ex.Message);
         }
       }
       else if (this.system_login_type == "office365")
@@ -480,17 +473,17 @@ namespace miritia
         this.isOffice365 = true;
         if (string.IsNullOrEmpty(this.office365username.Text))
         {
-          int num1 = (int) MessageBox.Show("Enter Office 365 Email-address", this.pd_title);
+          MessageBox.Show("Enter Office 365 Email-address", this.pd_title);
           this.office365username.Focus();
         }
         else if (string.IsNullOrEmpty(this.txtoffice365password.Text))
         {
-          int num = (int) MessageBox.Show("Enter Office 365 Password", this.pd_title);
+          MessageBox.Show("Enter Office 365 Password", this.pd_title);
           this.txtoffice365password.Focus();
         }
         else if (!this.IsValidEmail(this.office365username.Text))
         {
-          int num = (int) MessageBox.Show("Enter a valid Office 365 Email-address.", this.pd_title);
+          MessageBox.Show("Enter a valid Office 365 Email-address.", this.pd_title);
           this.office365username.Focus();
         }
         else
@@ -505,7 +498,7 @@ namespace miritia
             {
               this.MailBoxList.Add(this.username);
               this.usertype = "Administrator";
-              this.MailBoxList = this.RetriveExchangeMailBoxList(true);
+              this.MailBoxList = this.RetrieveExchangeMailBoxList(true);
             }
             if (this.MailBoxList.Count <= 1)
             {
@@ -536,17 +529,17 @@ namespace miritia
         this.EX_VERSION = this.comboBoxExchangeVersion.Text;
         if (string.IsNullOrEmpty(this.txt_server_name.Text))
         {
-          int num = (int) MessageBox.Show("Enter the IP address or  domain name.", "Enter Domain Name ", MessageBoxButtons.OK);
+          MessageBox.Show("Enter the IP address or  domain name.", "Enter Domain Name ", MessageBoxButtons.OK);
           this.txt_server_name.Focus();
         }
         else if (string.IsNullOrEmpty(this.office365username.Text))
         {
-          int num2 = (int) MessageBox.Show("Enter username", this.pd_title);
+          MessageBox.Show("Enter username", this.pd_title);
           this.office365username.Focus();
         }
         else if (string.IsNullOrEmpty(this.txtoffice365password.Text))
         {
-          int num = (int) MessageBox.Show("Enter password", this.pd_title);
+          MessageBox.Show("Enter password", this.pd_title);
           this.txtoffice365password.Focus();
         }
         else
@@ -563,18 +556,15 @@ namespace miritia
             {
               this.MailBoxList.Add(this.username);
               this.usertype = "Administrator";
-              this.MailBoxList = this.RetriveExchangeMailBoxList(false);
+              this.MailBoxList = this.RetrieveExchangeMailBoxList(false);
             }
             if (this.MailBoxList.Count <= 1)
             {
               this.usertype = "User";
               this.MailBoxList.Clear();
-              if (this.username.Contains<char>('\\'))
+              if (this.username.Contains('\\'))
               {
-                string[] strArray = this.username.Split('\\');
-                string str2 = strArray[1];
-                string mailbox = str2.Trim();
-                this.MailBoxList.Add(mailbox);
+                this.MailBoxList.Add(this.username.Split('\\')[1].Trim());
               }
               else
                 this.MailBoxList.Add(this.office365username.Text);
@@ -601,11 +591,11 @@ namespace miritia
           this.MailBoxList = new List<string>();
           this.prstatus.Text = "Please wait... Login Process started";
           this.progressBar1.Style = ProgressBarStyle.Marquee;
-          this.LoginByAzureAuthication();
+          this.LoginByAzureAuthentication();
         }
         catch (Exception ex)
         {
-          int num = (int) MessageBox.Show(ex.Message);
+          MessageBox.Show(ex.Message);
         }
       }
     }
@@ -620,10 +610,10 @@ namespace miritia
     {
       if (e.KeyCode != Keys.Return || !this.buttonConnect.Enabled)
         return;
-      this.buttonConnect_Click((object) null, (EventArgs) null);
+      this.buttonConnect_Click(null, null);
     }
 
-    private async void LoginByAzureAuthication()
+    private async void LoginByAzureAuthentication()
     {
       try
       {
@@ -640,7 +630,7 @@ namespace miritia
           this._access_paramiter = new AccessParameters();
         try
         {
-          AuthenticationResult authResult = (AuthenticationResult) null;
+          AuthenticationResult authResult = null;
           try
           {
             this._office365_interface._delete_action = this.checkBoxClearCache.Checked;
@@ -652,16 +642,16 @@ namespace miritia
               ClientId = this.enterprise_client_id,
               TenantId = this.enterprise_tenant_id
             };
-            string str = "common";
-            this._access_paramiter.Tenant_type = str;
-            IPublicClientApplication clientApplication = PublicClientApplicationBuilder.CreateWithApplicationOptions(applicationOptions).WithAuthority(AzureCloudInstance.AzurePublic, str, true).Build();
+            string tenantType = "common";
+            this._access_paramiter.Tenant_type = tenantType;
+            IPublicClientApplication clientApplication = PublicClientApplicationBuilder.CreateWithApplicationOptions(applicationOptions).WithAuthority(AzureCloudInstance.AzurePublic, tenantType, true).Build();
             
             authResult = !this.checkBoxClearCache.Checked ? await this._office365_interface.RefreshAccessToken(authResult, this._access_paramiter) : await this._office365_interface.GetAccessToken(this._access_paramiter);
             await clientApplication.GetAccountsAsync();
           }
           catch (MsalException ex)
           {
-            int num = (int) MessageBox.Show("Error acquiring access token: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            MessageBox.Show("Error acquiring access token: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             this.connecting_thread = false;
           }
           try
@@ -671,9 +661,8 @@ namespace miritia
               this._access_paramiter._office365_interface = this._office365_interface;
               this._access_paramiter.exservices = this.exservices = new ExchangeService();
               this.exservices.Url = new Uri("https://outlook.office365.com/EWS/Exchange.asmx");
-              this.exservices.Credentials = (ExchangeCredentials) new OAuthCredentials(authResult.AccessToken);
+              this.exservices.Credentials = new OAuthCredentials(authResult.AccessToken);
               this.exservices.HttpHeaders.Add("X-AnchorMailbox", authResult.Account.Username);
-              Mailbox mailbox = new Mailbox(authResult.Account.Username);
               try
               {
                 this.username = authResult.Account.Username;
@@ -682,33 +671,31 @@ namespace miritia
                 this.exservices.Timeout = 900000;
                 try
                 {
-                  string contents1 = "";
-                  string str = contents1 + "LOGINTYPE:-MFA" + Environment.NewLine + "STORELOG:-" + this.LocalSourceStore + Environment.NewLine;
-                  File.WriteAllText(this._default_settingPath, str);
-                  string contents2 = "";
-                  string contents3 = contents2 + "AZURE_EMAIL:-" + this.username + Environment.NewLine;
-                  File.WriteAllText(this._azure_settingPath, contents3);
+                  string defaultSetting = "LOGINTYPE:-MFA" + Environment.NewLine + "STORELOG:-" + this.LocalSourceStore + Environment.NewLine;
+                  File.WriteAllText(this._default_settingPath, defaultSetting);
+                  string azureSetting = "AZURE_EMAIL:-" + this.username + Environment.NewLine;
+                  File.WriteAllText(this._azure_settingPath, azureSetting);
                 }
                 catch {}
               }
               catch (Exception ex)
               {
                 this.errormessage = ex.Message;
-                int num = (int) MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 this.connecting_thread = false;
               }
             }
           }
           catch (MsalException ex)
           {
-            int num = (int) MessageBox.Show("Error acquiring access token: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            MessageBox.Show("Error acquiring access token: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             this.connecting_thread = false;
           }
           if (this.connecting_thread)
           {
             if (this.progressBar1.InvokeRequired)
             {
-              this.progressBar1.Invoke((Delegate) new MethodInvoker(() =>
+              this.progressBar1.Invoke(new MethodInvoker(() =>
               {
                 this.prstatus.Text = "Please wait... Loading Mailbox List";
                 this.buttonConnect.Text = "Connected";
@@ -716,7 +703,7 @@ namespace miritia
                 {
                   this.MailBoxList.Add(this.username);
                   this.usertype = "Administrator";
-                  this.MailBoxList = this.RetriveExchangeMailBoxList(true);
+                  this.MailBoxList = this.RetrieveExchangeMailBoxList(true);
                 }
                 if (this.MailBoxList.Count == 0)
                 {
@@ -739,7 +726,7 @@ namespace miritia
               {
                 this.MailBoxList.Add(this.username);
                 this.usertype = "Administrator";
-                this.MailBoxList = this.RetriveExchangeMailBoxList(true);
+                this.MailBoxList = this.RetrieveExchangeMailBoxList(true);
               }
               if (this.MailBoxList.Count == 0)
               {
@@ -755,7 +742,7 @@ namespace miritia
             }
           }
           else if (this.progressBar1.InvokeRequired)
-            this.progressBar1.Invoke((Delegate) new MethodInvoker(() =>
+            this.progressBar1.Invoke(new MethodInvoker(() =>
             {
               this.prstatus.Text = this.errormessage;
               this.progressBar1.Style = ProgressBarStyle.Blocks;
@@ -768,12 +755,12 @@ namespace miritia
         }
         catch (Exception ex)
         {
-          int num = (int) MessageBox.Show(ex.Message);
+          MessageBox.Show(ex.Message);
         }
       }
       catch (Exception ex)
       {
-        int num = (int) MessageBox.Show(ex.Message);
+        MessageBox.Show(ex.Message);
       }
     }
 
@@ -811,16 +798,16 @@ namespace miritia
       this.groupBox1.Visible = false;
       this.txtoffice365password.Visible = false;
       this.label2.Visible = false;
-      this.ColorChangeSelectedTab((Control) this.radioButtonMFA);
+      this.ColorChangeSelectedTab(this.radioButtonMFA);
     }
 
     private void radioButtonExchange_Click(object sender, EventArgs e)
     {
       try
       {
-        if (File.Exists(this._exchnage_settingPath))
+        if (File.Exists(this._exchange_settingPath))
         {
-          foreach (string readAllLine in File.ReadAllLines(this._exchnage_settingPath))
+          foreach (string readAllLine in File.ReadAllLines(this._exchange_settingPath))
           {
             if (!string.IsNullOrEmpty(readAllLine))
             {
@@ -851,7 +838,7 @@ namespace miritia
       this.groupBox1.Visible = true;
       this.txtoffice365password.Visible = true;
       this.label2.Visible = true;
-      this.ColorChangeSelectedTab((Control) this.radioButtonExchange);
+      this.ColorChangeSelectedTab(this.radioButtonExchange);
     }
 
     private void radioButtonBasic_Click(object sender, EventArgs e)
@@ -884,7 +871,7 @@ namespace miritia
       this.groupBox1.Visible = false;
       this.txtoffice365password.Visible = true;
       this.label2.Visible = true;
-      this.ColorChangeSelectedTab((Control) this.radioButtonBasic);
+      this.ColorChangeSelectedTab(this.radioButtonBasic);
     }
 
     private void ColorChangeSelectedTab(Control ctl)
@@ -902,7 +889,7 @@ namespace miritia
           control.ForeColor = Color.Black;
           try
           {
-            control.BackgroundImage = (Image) null;
+            control.BackgroundImage = null;
           }
           catch {}
         }
@@ -942,7 +929,7 @@ namespace miritia
         DirectoryInfo baseDir = new DirectoryInfo(this.LocalSourceStore);
         this.RecursiveDelete(baseDir);
         Directory.CreateDirectory(this.LocalSourceStore);
-        int num = (int) MessageBox.Show("Log File clean process has been complete");
+        MessageBox.Show("Log File clean process has been complete");
       }
       catch {}
     }
