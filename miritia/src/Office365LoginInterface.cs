@@ -94,19 +94,19 @@ namespace miritia
                     IEnumerable<IAccount> accounts;
                     if (accessParameters.Tenant_type == "common")
                     {
-                        IPublicClientApplication _application = PublicClientApplicationBuilder.Create(accessParameters.ClientId)
+                        IPublicClientApplication application = PublicClientApplicationBuilder.Create(accessParameters.ClientId)
                                                                                             .WithTenantId(accessParameters.TenantId)
                                                                                             .WithAuthority(AzureCloudInstance.AzurePublic,
                                                                                                 accessParameters.Tenant_type, true)
                                                                                             .WithRedirectUri(accessParameters.RedirectUri)
                                                                                             .Build();
-                        _tokenCacheHelper.EnableSerialization(_application.UserTokenCache);
-                        accounts = await _application.GetAccountsAsync();
+                        _tokenCacheHelper.EnableSerialization(application.UserTokenCache);
+                        accounts = await application.GetAccountsAsync();
                         if (authenticationResult != null)
                         {
                             // Force-refresh skips any cached access token and always goes to the
                             // token endpoint, so the new expiry is later.
-                            authResult = await _application.AcquireTokenSilent(accessParameters.Scopes, authenticationResult.Account).
+                            authResult = await application.AcquireTokenSilent(accessParameters.Scopes, authenticationResult.Account).
                               WithForceRefresh(true).ExecuteAsync();
                         }
                         else if (accounts.Count() == 0)
@@ -117,7 +117,7 @@ namespace miritia
                         {
                             // Uses the first cached account; with several users cached, which one
                             // is picked depends on the order the cache returns.
-                            authResult = await _application.AcquireTokenSilent(accessParameters.Scopes, accounts.FirstOrDefault()).
+                            authResult = await application.AcquireTokenSilent(accessParameters.Scopes, accounts.FirstOrDefault()).
                         WithForceRefresh(true).ExecuteAsync();
                         }
 
@@ -175,10 +175,10 @@ namespace miritia
             {
                 // Reads the token without checking its signature; a string that is not a JWT
                 // throws here instead of returning true.
-                JwtSecurityToken handler = new JwtSecurityToken(token);
+                JwtSecurityToken jwtToken = new JwtSecurityToken(token);
                 // A token counts as invalid when its validity window does not contain the current
                 // UTC time.
-                if (handler == null || handler.ValidFrom > DateTime.UtcNow || handler.ValidTo < DateTime.UtcNow)
+                if (jwtToken == null || jwtToken.ValidFrom > DateTime.UtcNow || jwtToken.ValidTo < DateTime.UtcNow)
                 {
                     return true;
                 }
@@ -202,7 +202,7 @@ namespace miritia
                             // is under the 10-minute threshold and triggers a rebuild.
                             lefttime = (_access_paramiter.session_expire_time.LocalDateTime - DateTime.Now).TotalMinutes;
                         }
-                        catch (Exception ex)
+                        catch
                         {
                             // If the difference cannot be computed, 60 minutes is assumed, which
                             // keeps the current connection while the token is valid.
@@ -232,7 +232,6 @@ namespace miritia
                                 // The anchor header sends requests to the server that holds the
                                 // mailbox being accessed.
                                 _access_paramiter.exservices.HttpHeaders.Add("X-AnchorMailbox", _access_paramiter.currentmailbox);
-                                Mailbox _curruntmailbox = new Mailbox(_access_paramiter.currentmailbox);
                             }
                             // RefreshAccessToken clears the message before it waits, so this
                             // check only fires when a throttling message was left by other code.
@@ -282,7 +281,6 @@ namespace miritia
                             if (!string.IsNullOrEmpty(_access_paramiter.currentmailbox))
                             {
                                 _access_paramiter.exservices.HttpHeaders.Add("X-AnchorMailbox", _access_paramiter.currentmailbox);
-                                Mailbox _curruntmailbox = new Mailbox(_access_paramiter.currentmailbox);
                             }
                             if (_access_paramiter._errorMessage != null)
                             {
