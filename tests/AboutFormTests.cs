@@ -19,7 +19,7 @@ namespace Security.Tests
                 Assert.Equal("Mail Tool", about.Text);
                 Assert.Equal("Mail Tool", Ui.Find<Label>(about, "Product").Text);
                 Assert.Equal("7.1", Ui.Find<Label>(about, "Label_Version").Text);
-                Assert.Equal("SERIAL-0042", Ui.Find<Label>(about, "Exp_date").Text);
+                Assert.Equal("SERIAL-0042", Ui.Find<Label>(about, "Label_Serial").Text);
                 Assert.Equal("help@mail.example", Ui.Find<Label>(about, "label14").Text);
                 Assert.Equal("https://shop.mail.example", Ui.Find<Label>(about, "label1").Text);
                 Assert.Equal("Vendor Software LTD", Ui.Find<Label>(about, "Label_Company").Text);

@@ -24,7 +24,7 @@ namespace Dialogs
         private System.Windows.Forms.Label Label_Version;
         private System.Windows.Forms.Label Label_Copyright;
         private System.Windows.Forms.Label Label_Company;
-        private System.Windows.Forms.Label Exp_date;
+        private System.Windows.Forms.Label Label_Serial;
         private System.Windows.Forms.Label USED_date;
         private System.Windows.Forms.Label label14;
         private System.Windows.Forms.Label label1;
@@ -60,7 +60,7 @@ namespace Dialogs
             Label_Version = new System.Windows.Forms.Label();
             Label_Copyright = new System.Windows.Forms.Label();
             Label_Company = new System.Windows.Forms.Label();
-            Exp_date = new System.Windows.Forms.Label();
+            Label_Serial = new System.Windows.Forms.Label();
             USED_date = new System.Windows.Forms.Label();
             label14 = new System.Windows.Forms.Label();
             label1 = new System.Windows.Forms.Label();
@@ -189,16 +189,16 @@ namespace Dialogs
             Label_Company.Text = "...";
             Label_Company.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
-            // Exp_date
+            // Label_Serial
             // 
-            Exp_date.AutoSize = true;
-            Exp_date.Font = new System.Drawing.Font("Comic Sans MS", 8.25F);
-            Exp_date.ForeColor = System.Drawing.Color.Blue;
-            Exp_date.Location = new System.Drawing.Point(168, 222);
-            Exp_date.Name = "Exp_date";
-            Exp_date.Size = new System.Drawing.Size(19, 13);
-            Exp_date.TabIndex = 31;
-            Exp_date.Text = "...";
+            Label_Serial.AutoSize = true;
+            Label_Serial.Font = new System.Drawing.Font("Comic Sans MS", 8.25F);
+            Label_Serial.ForeColor = System.Drawing.Color.Blue;
+            Label_Serial.Location = new System.Drawing.Point(168, 222);
+            Label_Serial.Name = "Label_Serial";
+            Label_Serial.Size = new System.Drawing.Size(19, 13);
+            Label_Serial.TabIndex = 31;
+            Label_Serial.Text = "...";
             // 
             // USED_date
             // 
@@ -249,7 +249,7 @@ namespace Dialogs
             this.Controls.Add(Company_url);
             this.Controls.Add(label14);
             this.Controls.Add(USED_date);
-            this.Controls.Add(Exp_date);
+            this.Controls.Add(Label_Serial);
             this.Controls.Add(Label_Company);
             this.Controls.Add(Label_Copyright);
             this.Controls.Add(Label_Version);
@@ -362,8 +362,7 @@ namespace Dialogs
             Product.Text = getProductData().pd_title;
             Label_Copyright.Text = GetCopyright();
             Label_Company.Text = GetCompany();
-            // The serial stored by setMachine_id is shown in the Exp_date label, not in USED_date.
-            Exp_date.Text = String.Format(ResourceStrings.StringTable.Get(8768), GetSerial());
+            Label_Serial.Text = String.Format(ResourceStrings.StringTable.Get(8768), GetSerial());
             label14.Text = getProductData().pd_support;
             label1.Text = getProductData().pd_buyurl;
         }
