@@ -61,22 +61,22 @@ namespace miritia
 
         private string PathCombine(string sourcePath, string AppendPath)
         {
-            string _sourcePath = sourcePath;
+            string path = sourcePath;
             try
             {
                 // Each backslash-separated part is appended on its own, and empty parts are
                 // dropped; e.g. "a\\b" gives base\a\b.
-                string[] strarr = AppendPath.Split(new char[] { '\\' });
-                foreach (string ar in strarr)
+                string[] parts = AppendPath.Split(new char[] { '\\' });
+                foreach (string part in parts)
                 {
-                    if (!string.IsNullOrEmpty(ar))
-                        _sourcePath = System.IO.Path.Combine(_sourcePath, ar);
+                    if (!string.IsNullOrEmpty(part))
+                        path = System.IO.Path.Combine(path, part);
                 }
             }
             catch
             {
             }
-            return _sourcePath;
+            return path;
         }
 
         internal void EnableSerialization(ITokenCache tokenCache)
